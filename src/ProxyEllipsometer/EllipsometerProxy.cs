@@ -1,16 +1,10 @@
 using Cimetrix.CimControlFramework.Common;
-using Cimetrix.CimControlFramework.Common.Status;
 using Cimetrix.CimControlFramework.Common.Commands;
-using Cimetrix.CimControlFramework.Common.Events;
-using Cimetrix.CimControlFramework.Common.Variables;
-using Cimetrix.CimControlFramework.Messages;
 using Cimetrix.CimControlFramework.Notifications;
 
 using TALTALOR.Common.Logging;
 using TALTALOR.Common.Equipment;
 using Cimetrix.Library;
-using Cimetrix.Configuration;
-using Cimetrix.Notifications;
 using System.Diagnostics;
 
 namespace TALTALOR.PeripheralProxy

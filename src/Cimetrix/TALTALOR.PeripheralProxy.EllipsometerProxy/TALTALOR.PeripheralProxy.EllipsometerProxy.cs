@@ -5,15 +5,11 @@ using TALTALOR.Common.ErrorHandling;
 using TALTALOR.Common.Logging;
 using TALTALOR.Common.Base;
 using System.Collections.Generic;
-using TALTALOR.Common.BaseComponents;
 using TALTALOR.Common.Equipment;
 using Cimetrix.CimControlFramework.Common.Commands;
-using Cimetrix.CimControlFramework.Common.Equipment;
 using Cimetrix.CimControlFramework.Data;
 using Cimetrix.Library;
-using Cimetrix.Notifications;
 using Cimetrix.Value;
-using Cimetrix.Common.Trace;
 
 namespace TALTALOR.PeripheralProxy
 {
@@ -370,6 +366,39 @@ namespace TALTALOR.PeripheralProxy
             }
 
             Log.WriteIfEnabled(LogCategory.DEBUG, Name, "PerformConnectServer ---<<<");
+            return CommandResults.Succeeded;
+        }
+
+        protected ICommandResult PerformDisconnectServer()
+        {
+            Log.WriteIfEnabled(LogCategory.DEBUG, Name, "PerformDisconnectServer --->>>");
+
+            try
+            {
+                Driver.DisconnectServer();
+                ServiceLocator<IDataClientService, DataClientService>.Service.SetVariable(mIsConnected, false);
+                mIsConnected.Value = false;
+                ServiceLocator<IDataClientService, DataClientService>.Service.TriggerEvent(mOperateCompleted, mIsConnected);
+                SetModuleState(CustomModuleState.NOT_INIT);
+            }
+            catch (DeviceException ex)
+            {
+                Log.WriteIfEnabled(LogCategory.ERROR, Name, "PerformDisconnectServer Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.ERROR);
+
+                int iErrorCode = ex.mExceptionCode;
+                return CommandResults.Failed(iErrorCode.ToString());
+            }
+            catch (Exception ex)
+            {
+                Log.WriteIfEnabled(LogCategory.ERROR, Name, "PerformDisconnectServer Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.ERROR);
+
+                int iErrorCode = 1;
+                return CommandResults.Failed(iErrorCode.ToString());
+            }
+
+            Log.WriteIfEnabled(LogCategory.DEBUG, Name, "PerformDisconnectServer ---<<<");
             return CommandResults.Succeeded;
         }
 

@@ -3,7 +3,6 @@ using System;
 using Cimetrix.CimControlFramework.Common.Commands;
 using Cimetrix.CimControlFramework.Configuration;
 using Cimetrix.CimControlFramework.Data;
-using Cimetrix.CimControlFramework.Logging;
 using Cimetrix.Library;
 
 using TALTALOR.Common.Base;

@@ -1,18 +1,12 @@
 using System;
 using System.Linq;
 using TALTALOR.Common.Base;
-using TALTALOR.Common.CommonService;
-using TALTALOR.Common.CommonService.ConfigMgr;
-using TALTALOR.Common.CommonService.MsgMgr;
 using TALTALOR.Common.ErrorHandling;
 using TALTALOR.Common.Equipment;
 using TALTALOR.Common.Logging;
 using Cimetrix.CimControlFramework.Common;
 using Cimetrix.CimControlFramework.Common.Commands;
-using Cimetrix.CimControlFramework.ControlComponent;
-using Cimetrix.CimControlFramework.Control;
 using Cimetrix.CimControlFramework.Data;
-using Cimetrix.CimControlFramework.Event;
 using Cimetrix.Library;
 
 namespace TALTALOR.PeripheralProxy

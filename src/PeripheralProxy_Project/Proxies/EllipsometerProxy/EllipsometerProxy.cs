@@ -2,14 +2,7 @@ using System;
 
 using Cimetrix.CimControlFramework.Common;
 using Cimetrix.CimControlFramework.Common.Commands;
-using Cimetrix.CimControlFramework.Common.Events;
 using Cimetrix.CimControlFramework.Notifications;
-using Cimetrix.CimControlFramework.Common.Variables;
-using Cimetrix.CimControlFramework.Equipment;
-using Cimetrix.CimControlFramework.Equipment.Collections;
-using Cimetrix.CimControlFramework.Equipment.Interfaces;
-using Cimetrix.CimControlFramework.Equipment.Internal.Collections;
-using TALTALOR.BaseComponents.EditableTypes;
 using TALTALOR.Common.Equipment;
 using TALTALOR.Common.Logging;
 

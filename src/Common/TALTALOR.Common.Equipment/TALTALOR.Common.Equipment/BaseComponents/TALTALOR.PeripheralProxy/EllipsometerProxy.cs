@@ -1,11 +1,9 @@
 using System;
 
 using Cimetrix.CimControlFramework.Common.Commands;
-using Cimetrix.CimControlFramework.Common.Statuses;
 using Cimetrix.CimControlFramework.Configuration;
 using TALTALOR.Common.Base;
 using Cimetrix.CimControlFramework.Data;
-using Cimetrix.CimControlFramework.Equipment;
 using Cimetrix.Library;
 using TALTALOR.Common.Equipment;
 using TALTALOR.Common.Logging;

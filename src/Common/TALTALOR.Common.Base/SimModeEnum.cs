@@ -1,0 +1,9 @@
+namespace TALTALOR.Common.Base
+{
+    public enum SimModeEnum
+    {
+        REAL,
+        SIM,
+        PROCESS
+    }
+}
