@@ -107,6 +107,7 @@ namespace TALTALOR.PeripheralProxy
             ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name, "DataAnalysisGetLayerMaterialConstant", "none", "DataAnalysisGetLayerMaterialConstant", DataAnalysisGetLayerMaterialConstant);
             ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name, "EllipsometerTerminate", "none", "EllipsometerTerminate", EllipsometerTerminate);
             ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name, "OCDLibraryList", "none", "OCDLibraryList", OCDLibraryList);
+            ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name, "LMGaussianCalc", "none", "LMGaussianCalc", LMGaussianCalc);
 
             base.RegisterNotificationServiceServices();
         }

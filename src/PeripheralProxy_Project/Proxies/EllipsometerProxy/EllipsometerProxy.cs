@@ -436,7 +436,7 @@ namespace TALTALOR.PeripheralProxy
             try
             {
                 request = e.Request;
-                double[] dXdata = (double[])(request.Parameters["dYdata"].GetValue());
+                double[] dXdata = (double[])(request.Parameters["dXdata"].GetValue());
                 double[] dYdata = (double[])(request.Parameters["dYdata"].GetValue());
                 Int32 iPoints = (Int32)(request.Parameters["iPoints"].GetValue());
                 
