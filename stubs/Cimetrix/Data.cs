@@ -1,6 +1,5 @@
 // Stand-in for Cimetrix CIMControlFramework: data variables, events and the data client service.
 using System;
-using System.Collections.Generic;
 
 namespace Cimetrix.CimControlFramework.Data
 {
@@ -18,11 +17,9 @@ namespace Cimetrix.CimControlFramework.Data
     {
         public Variable(string component, string name)
         {
-            Component = component;
             Name = name;
         }
 
-        public string Component { get; private set; }
         public string Name { get; private set; }
         public object Value { get; set; }
     }
@@ -79,16 +76,13 @@ namespace Cimetrix.CimControlFramework.Data
 
     public class DataClientService : IDataClientService
     {
-        private readonly Dictionary<string, Variable> mVariables = new Dictionary<string, Variable>();
-
         public event Action<DataEvent, Variable[]> EventTriggered;
 
+        /// <summary>
+        /// The stand-in's clients reach variables through the component or the events: there is nothing to keep.
+        /// </summary>
         public void RegisterVariables(params Variable[] variables)
         {
-            foreach (Variable variable in variables)
-            {
-                mVariables[variable.Component + "." + variable.Name] = variable;
-            }
         }
 
         public void SetVariable(Variable variable, object value)

@@ -521,8 +521,9 @@ namespace EllipsometerDevice
         public void GetOCDValue(double dAzimuthAngle, string sSpectrumFileName, ref double dMSE, ref double dGOF, ref List<string> parameterNames, ref List<double> parameterValues)
         {
             Check();
-            parameterNames = Library().Select(x => x.Key).ToList();
-            parameterValues = Library().Select(x => x.Value).ToList();
+            List<KeyValuePair<string, double>> library = Library();
+            parameterNames = library.Select(x => x.Key).ToList();
+            parameterValues = library.Select(x => x.Value).ToList();
             dMSE = Mse();
             dGOF = Gof(dMSE);
         }
