@@ -77,6 +77,8 @@ namespace TALTALOR.PeripheralProxy.Tests
             AssertComplete(response);
             Assert.Equal("Si3N4=SiO2", response.Parameters["Material"]);
             Assert.Equal("50=120", response.Parameters["Thickness"]);
+            AssertFailed("1", Post("GetSERecipeInformation"));
+            Assert.Equal("IDLE", LastModuleState());
         }
 
         [Fact]
@@ -134,6 +136,8 @@ namespace TALTALOR.PeripheralProxy.Tests
         public void SpectraFollowTheSampleAndTheSettings()
         {
             StartInitialized("ECS.SE.IsDisplaySpectrum=true");
+            Assert.Equal("2003", Proxy.GetMeasurementSpectrum(false).WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
             AssertComplete(Post("DataAnalysisSetSampleProfile", "pcarrProfilenameProfile", "Oxide.SE"));
             AssertComplete(Post("EllipsometerGetMeasurementSpectrum"));
             double[] psi = (double[])Published["PdarrPsi"];
@@ -159,6 +163,8 @@ namespace TALTALOR.PeripheralProxy.Tests
         public void FilmThicknessIsReportedAndTheSpectrumSaved()
         {
             StartInitialized();
+            Assert.Equal("2004", Proxy.SaveSpectrumFile(0, 0.9, "Saved.txt").WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
             AssertComplete(Post("RunRecipe", "RecipeName", "Stack.SR"));
             string spectrumFile = Path.Combine(Folder, "Stack.txt");
 
@@ -221,6 +227,10 @@ namespace TALTALOR.PeripheralProxy.Tests
             Directory.CreateDirectory(".\\SE\\OCD\\Image");
             File.WriteAllText(Path.Combine(".\\SE\\OCD\\Image", "Grating.png"), "");
 
+            Assert.Equal("2006", Proxy.BeginGetSimulate(0, 0).WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
+            Assert.Equal("2006", Proxy.GetOCDValue(0, 0, "Grating.txt").WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
             AssertSucceeded(Proxy.EnableOCD());
             AssertComplete(Post("OCDLibraryList"));
             AssertSucceeded(Proxy.LoadOCDLibrary("Grating.CDSE"));

@@ -15,7 +15,7 @@ namespace TALTALOR.PeripheralProxy.Tests
 {
     /// <summary>
     /// Joins the proxy as example/EllipsometerHost does, in a folder of its own with Recipes/ and OCD/,
-    /// and keeps the last value of every variable the triggered events carry.
+    /// keeps the last value of every variable the triggered events carry, and keeps the log.
     /// </summary>
     public abstract class ProxyHost : IDisposable
     {
@@ -23,6 +23,8 @@ namespace TALTALOR.PeripheralProxy.Tests
 
         private readonly string mPreviousDirectory = Directory.GetCurrentDirectory();
         private readonly ComponentsConfig mComponentsConfig = Global.ComponentsConfig;
+        private readonly TextWriter mPreviousError = Console.Error;
+        private readonly StringWriter mLog = new StringWriter();
 
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), "EllipsometerProxyTests-" + Guid.NewGuid());
         protected readonly Dictionary<string, object> Published = new Dictionary<string, object>();
@@ -38,6 +40,7 @@ namespace TALTALOR.PeripheralProxy.Tests
             File.WriteAllText("Recipes/Bare.SE", "Ambient Air\nSubstrate Si 3.88 0.02\n");
             File.WriteAllText("OCD/Grating.CDSE", "CD 45.5\nHeight 120\n");
             ServiceLocator<IDataClientService, DataClientService>.Service.EventTriggered += OnEventTriggered;
+            Console.SetError(mLog);
         }
 
         public void Dispose()
@@ -46,6 +49,7 @@ namespace TALTALOR.PeripheralProxy.Tests
             Global.ComponentsConfig = mComponentsConfig;
             Global.MetroUnitUseNow = MetroUnitType.MetroUnitA;
             Directory.SetCurrentDirectory(mPreviousDirectory);
+            Console.SetError(mPreviousError);
             Directory.Delete(Folder, true);
         }
 
@@ -106,6 +110,14 @@ namespace TALTALOR.PeripheralProxy.Tests
         protected string Text(string variable)
         {
             return Encoding.Default.GetString((byte[])Published[variable]).TrimEnd('\0');
+        }
+
+        /// <summary>
+        /// The module state the proxy logged last.
+        /// </summary>
+        protected string LastModuleState()
+        {
+            return mLog.ToString().Split('\n').Last(x => x.Contains("SetModuleState:")).Split(':').Last().Trim();
         }
 
         protected object[] List(string variable)

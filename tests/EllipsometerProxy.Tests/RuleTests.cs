@@ -54,6 +54,7 @@ namespace TALTALOR.PeripheralProxy.Tests
             Assert.True(Proxy.GetFliterControlLevel(2).WaitForCompletion().Succeeded);
             Assert.Equal(4, Published["FliterControlLevel"]);
             Assert.Equal("-1", Proxy.GetFliterControlLevel(3).WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
 
             StartInitialized("ECS.SE.SRPostProcessBandPassFilterNum=5");
             Assert.Equal("-1", Proxy.GetFliterControlLevel(2).WaitForCompletion().ErrorCode);
@@ -87,6 +88,7 @@ namespace TALTALOR.PeripheralProxy.Tests
             AssertComplete(Post("LoadRecipe", "RecipeName", "Oxide.SE"));
 
             Assert.Equal("13015", Proxy.GetSampleThickness(0, 0, "Oxide.txt").WaitForCompletion().ErrorCode);
+            Assert.Equal("IDLE", LastModuleState());
         }
 
         [Fact]

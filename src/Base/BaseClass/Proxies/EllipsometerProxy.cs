@@ -112,6 +112,7 @@ namespace TALTALOR.PeripheralProxy
                 Log.WriteIfEnabled(LogCategory.AlarmHandle, this.Name, "GetSERecipeInformation Failed.{0}---<<<", ex.Message);
                 res = new Response(e.Request, ResponseCode.Failed, 1.ToString());
                 ServiceLocator<INotificationClientService, NotificationClientService>.Service.PostResponse(res);
+                this.SetModuleState(CustomModuleState.Idle);
             }
 
             mIsGettingProfile = false;

@@ -609,6 +609,7 @@ namespace TALTALOR.PeripheralProxy
             {
 
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformEllipsometerGetAverageIntensity Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = ex.mExceptionCode;
 
                 return CommandResults.Failed(nCode.ToString());
@@ -616,6 +617,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformEllipsometerGetAverageIntensity Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = 1;
 
                 return CommandResults.Failed(nCode.ToString());
@@ -663,6 +665,7 @@ namespace TALTALOR.PeripheralProxy
             {
 
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformEllipsometerGetAverageIntensity Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = ex.mExceptionCode;
 
                 return CommandResults.Failed(nCode.ToString());
@@ -670,6 +673,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformEllipsometerGetAverageIntensity Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = 1;
 
                 return CommandResults.Failed(nCode.ToString());
@@ -722,6 +726,7 @@ namespace TALTALOR.PeripheralProxy
             {
 
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformBeginGetSimulate Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = ex.mExceptionCode;
 
                 return CommandResults.Failed(nCode.ToString());
@@ -729,6 +734,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Exception, Name, "PerformBeginGetSimulate Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Idle);
                 int nCode = 1;
 
                 return CommandResults.Failed(nCode.ToString());

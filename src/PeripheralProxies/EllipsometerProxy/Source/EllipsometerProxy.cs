@@ -52,17 +52,20 @@ namespace TALTALOR.PeripheralProxy
                 {
                     Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetSampleThickness Failed.{0}---<<<",new object[] { ret });
                     ExceptionInfo.SendAlarmToHost(13015);
+                    SetModuleState((CustomModuleState)ModuleState.IDLE);
                     return CommandResults.Failed(13015.ToString());
                 }
             }
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetSampleThickness Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetSampleThickness Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -301,11 +304,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetFliterControlLevel Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetFliterControlLevel Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -338,6 +343,7 @@ namespace TALTALOR.PeripheralProxy
                 if (ret < 0)
                 {
                     Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetFliterControlLevel Failed.{0}---<<<", ret);
+                    SetModuleState((CustomModuleState)ModuleState.IDLE);
                     return CommandResults.Failed(ret.ToString());
                 }
                 mFliterControlLevel.Value = ret;
@@ -347,11 +353,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetFliterControlLevel Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetFliterControlLevel Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -382,11 +390,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetMeasureTime Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetMeasureTime Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -421,11 +431,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSaveSpectrumpFile Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSaveSpectrumpFile Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -459,11 +471,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformMeasureStandardSample Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformMeasureStandardSample Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
 
@@ -509,11 +523,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException dex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSingleRotate_SystemCalibration Failed.{0}---<<<", dex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(dex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSingleRotate_SystemCalibration Failed.{0}---<<<", ex.Message);
+                SetModuleState((CustomModuleState)ModuleState.IDLE);
                 return CommandResults.Failed(1.ToString());
             }
             Log.WriteIfEnabled(LogCategory.Communication, Name, "PerformSingleRotate_SystemCalibration：mSystemCalMSE = {0} ---<<<",new object[]{mSystemCalMSE});

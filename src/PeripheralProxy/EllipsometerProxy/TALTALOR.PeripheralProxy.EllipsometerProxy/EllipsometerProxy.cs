@@ -62,11 +62,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformGetOCDValue Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed(ex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformGetOCDValue Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed((1).ToString());
             }
             Log.WriteIfEnabled(LogCategory.ECS, this.Name, "PerformGetOCDValue ---<<<");
@@ -193,11 +195,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformMeasureSRDarkSample Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed(ex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformMeasureSRDarkSample Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed((1).ToString());
             }
             Log.WriteIfEnabled(LogCategory.ECS, this.Name, "PerformMeasureSRDarkSample ---<<<");
@@ -236,11 +240,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformMeasureSRStandardSample Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed(ex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformMeasureSRStandardSample Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed((1).ToString());
             }
             Log.WriteIfEnabled(LogCategory.ECS, this.Name, "PerformMeasureSRStandardSample ---<<<");
@@ -284,11 +290,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformSetMeasureType Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed(ex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, this.Name, "PerformSetMeasureType Failed.{0}---<<<", ex.Message);
+                this.SetModuleState(CustomModuleState.Standby);
                 return CommandResults.Failed((1).ToString());
             }
             Log.WriteIfEnabled(LogCategory.ECS, this.Name, "PerformSetMeasureType ---<<<");

@@ -42,11 +42,13 @@ namespace TALTALOR.PeripheralProxy
             catch (DeviceException ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetTriggerMode Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Ready);
                 return CommandResults.Failed(ex.mExceptionCode.ToString());
             }
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetTriggerMode Failed.{0}---<<<", ex.Message);
+                SetModuleState(CustomModuleState.Ready);
                 return CommandResults.Failed((1).ToString());
             }
             Log.WriteIfEnabled(LogCategory.Debug, Name, "PerformSetTriggerMode ---<<<");
