@@ -157,7 +157,7 @@ namespace TALTALOR.PeripheralProxy
             ServiceLocator<IDataClientService, DataClientService>.Service.
                 RegisterVariables(mPiPixelSize, mPdarrWavelength, mPdarrIntensity, mPdAvgIntensity, mPdMSEIncidentAngle,
                 mPdMSE, mPdarrPsi, mPdarrDelta, mPdarrReflectivity, mPcarrProfilename, mPiProfilelayers, mPdThickness,
-                mPdarrPsiSpectrum, mPdarrDeltaSpectrum, mLampUsed, mPdMSESpectrum, mPstrLayerMaterialName, mPstrSubstrateMaterialName, mPstrAmbientMaterialName,
+                mPdarrPsiSpectrum, mPdarrDeltaSpectrum, mLampUsed, mPdMSESpectrum, mPstrLayerMaterialName, mPstrSubstrateMaterialName, mPstrAmbientMaterialName, mPdarrNConstant, mPdarrKConstant,
                 mNxSize, mXName, mFxValues, mYNames, mYLineTypes, mYValueAxis, mYValueSize, mFyValues); 
             base.CreateVariables();
 

@@ -186,6 +186,7 @@ namespace TALTALOR.PeripheralProxy
 
                 mMeasureType.Value = MeasureType;
                 if (result.Succeeded) result = this.PerformSetMeasureType(MeasureType);
+                else this.PerformSetMeasureType(MeasureType);
 
                 if (result.Failed)
                 {
