@@ -74,7 +74,7 @@ namespace EllipsometerHost
                 return number;
             }
 
-            if (text.Contains(','))
+            if (text.Contains(',') && text.Split(',').All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
             {
                 return text.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             }

@@ -35,7 +35,7 @@ namespace TALTALOR.PeripheralProxy
                     mPdarrNConstant.Value = dNConstant;
                     mPdarrKConstant.Value = dKConstant;
 
-                    Log.WriteIfEnabled(LogCategory.DEBUG, Name, String.Format("PdarrNConstant:{0}, PdarrKConstant:{1}", dNConstant, dKConstant));
+                    Log.WriteIfEnabled(LogCategory.DEBUG, Name, String.Format("PdarrNConstant:{0}, PdarrKConstant:{1}", string.Join(",", dNConstant), string.Join(",", dKConstant)));
                     ServiceLocator<IDataClientService, DataClientService>.Service.TriggerEvent(mOperateCompleted,
                         mPdarrNConstant,
                         mPdarrKConstant

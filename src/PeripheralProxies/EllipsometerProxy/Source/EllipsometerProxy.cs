@@ -243,9 +243,12 @@ namespace TALTALOR.PeripheralProxy
                                 iCount++;
                             }
                         }
-                        sRef = sRef.Substring(0, sRef.Length - 1);
-                        sNK = sNK.Substring(0, sNK.Length - 1);
-                        sAOI = sAOI.Substring(0, sAOI.Length - 1);
+                        if (iCount > 0)
+                        {
+                            sRef = sRef.Substring(0, sRef.Length - 1);
+                            sNK = sNK.Substring(0, sNK.Length - 1);
+                            sAOI = sAOI.Substring(0, sAOI.Length - 1);
+                        }
                     }
                     
                         //调度数据上抛

@@ -93,7 +93,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception ex)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "Simulate spectrum failed: " + ex.Message);
-                return CommandResults.Failed(commandResult.ErrorCode);
+                return CommandResults.Failed((1).ToString());
             }
 
             return commandResult;

@@ -155,7 +155,7 @@ namespace TALTALOR.PeripheralProxy
                 if (nReturn == 0)
                 {
                     mPcarrProfilename.Value = cArrayProfilename;
-                    Log.WriteIfEnabled(LogCategory.Info, Name, string.Format("PcarrProfilename:{0}", cArrayProfilename));
+                    Log.WriteIfEnabled(LogCategory.Info, Name, string.Format("PcarrProfilename:{0}", System.Text.Encoding.Default.GetString(cArrayProfilename).Trim('\0')));
                     ServiceLocator<IDataClientService, DataClientService>.Service.TriggerEvent(mOperateCompleted,
                     new Cimetrix.CimControlFramework.Data.Variable[]
                     {
