@@ -74,9 +74,10 @@ namespace EllipsometerHost
                 return number;
             }
 
-            if (text.Contains(',') && text.Split(',').All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+            string[] parts = text.Split(',');
+            if (parts.Length > 1 && parts.All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
             {
-                return text.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                return parts.Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             }
 
             if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out real))
