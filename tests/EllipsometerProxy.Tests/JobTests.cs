@@ -79,6 +79,8 @@ namespace TALTALOR.PeripheralProxy.Tests
             Assert.Equal("50=120", response.Parameters["Thickness"]);
             AssertFailed("1", Post("GetSERecipeInformation"));
             Assert.Equal("IDLE", LastModuleState());
+            AssertFailed("2002", Post("GetSERecipeInformation", "ProfileName", "Missing.SE"));
+            Assert.Equal("IDLE", LastModuleState());
         }
 
         [Fact]

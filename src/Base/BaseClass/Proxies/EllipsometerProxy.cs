@@ -95,6 +95,7 @@ namespace TALTALOR.PeripheralProxy
 
                     Log.WriteIfEnabled(LogCategory.AlarmHandle, this.Name, "RunRecipe Failed,error code:{0}.---<<<", result.ErrorCode);
 
+                    this.SetModuleState(CustomModuleState.Idle);
                     mIsGettingProfile = false;
                     return;
                 }

@@ -346,6 +346,7 @@ namespace TALTALOR.PeripheralProxy
                 }
             }
 
+            ICommandResult seResult = returnResult;
             if (setSRKnobLevel != BandPassFilterOff)
             {
                 Log.WriteIfEnabled(LogCategory.General, Name, $"Begin Set SR Pre-Process Bandpass Filter:{setSRKnobLevel}");
@@ -368,7 +369,7 @@ namespace TALTALOR.PeripheralProxy
                 }
             }
 
-            return returnResult;
+            return seResult.Failed ? seResult : returnResult;
         }
 
 

@@ -34,7 +34,7 @@ namespace TALTALOR.PeripheralProxy
                 SetModuleState(CustomModuleState.InProcessing);
                 nReturn = Driver.SetTriggerMode(bMultiTimesMode);
                 
-                ServiceLocator<IDataClientService, DataClientService>.Service.TriggerEvent(mOperateCompleted, null);
+                if (nReturn == 0) ServiceLocator<IDataClientService, DataClientService>.Service.TriggerEvent(mOperateCompleted, null);
 
                 SetModuleState(CustomModuleState.Ready);
             }
